@@ -111,7 +111,7 @@ namespace dbhelp
         }
         public static DataTable JsonToDataTable(string strJson)
         {
-            Regex reg = new Regex("(?<={)[^:]+(?=:/[)", RegexOptions.IgnoreCase);
+            Regex reg = new Regex("(?<={)[^:]+(?=:\\[)", RegexOptions.IgnoreCase);
             string strName = reg.Match(strJson).Value;
             DataTable tb = null;
 
