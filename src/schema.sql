@@ -1,0 +1,5 @@
+create table sys_info(cid nvarchar(50) not null primary key, cvalue nvarchar(500) null)
+create table sys_classtype(iid nvarchar(50) not null primary key, cvalue nvarchar(50) null)
+create table mu_menu(muid nvarchar(50) not null primary key, pname nvarchar(100) not null)
+create table mu_auth(cgid nvarchar(50) not null, muid nvarchar(50) not null)
+create table sys_groupuser(cgid nvarchar(50) not null, cuser_id nvarchar(50) not null)
