@@ -18,7 +18,7 @@ namespace dbhelp
         /// 用来接收服务器方配置的注册码
         /// </summary>
         /// <returns></returns>
-        static bool setClientRegCode(string regCode)
+        public static bool setClientRegCode(string regCode)
         {
             string strCode = DES.DecryptDES(regCode);
             string[] ss1 = strCode.Split(';');
@@ -34,7 +34,7 @@ namespace dbhelp
             }
             return false;
         }
-        static void showClientRegCode()
+        public static void showClientRegCode()
         {
             frmShowRegCode frm = new frmShowRegCode();
             frm._regCode = getClientRegCode();

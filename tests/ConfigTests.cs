@@ -42,6 +42,24 @@ namespace dbhelp.Tests
         }
 
         [Fact]
+        public void ClientRegCodeRoundTrip()
+        {
+            using (var backup = new ConfigBackup())
+            {
+                string password = DES.DecryptDES(xmlTools.getConfigValue("BY_CODE"));
+                string code = bySettings.getClientRegCode();
+                Assert.Equal("www.;127.0.0.1;" + xmlTools.getConfigValue("BY_UID") + ";" + password + ";jlf", DES.DecryptDES(code));
+                xmlTools.setConfigValue("BY_SERVER", "elsewhere");
+                xmlTools.setConfigValue("BY_CODE", "");
+                Assert.True(bySettings.setClientRegCode(code));
+                Assert.Equal("127.0.0.1", xmlTools.getConfigValue("BY_SERVER"));
+                Assert.Equal(password, DES.DecryptDES(xmlTools.getConfigValue("BY_CODE")));
+                Assert.False(bySettings.setClientRegCode(DES.EncryptDES("www.;only;three")));
+                Assert.Equal("127.0.0.1", xmlTools.getConfigValue("BY_SERVER"));
+            }
+        }
+
+        [Fact]
         public void RegistryWriteExistsRead()
         {
             regedit reg = new regedit("DBHELP_TEST");

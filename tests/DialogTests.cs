@@ -51,6 +51,18 @@ namespace dbhelp.Tests
         }
 
         [Fact]
+        public void ShowRegCodeForCopy()
+        {
+            frmShowRegCode frm = new frmShowRegCode();
+            frm._regCode = bySettings.getClientRegCode();
+            frm.Show();
+            TextBox box = (TextBox)Find(frm, "txtRegCode");
+            Assert.Equal(frm._regCode, box.Text);
+            Assert.True(box.ReadOnly);
+            frm.Close();
+        }
+
+        [Fact]
         public void SetServerSocketStoresClientCode()
         {
             using (var backup = new ConfigBackup())
