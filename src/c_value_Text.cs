@@ -56,7 +56,7 @@ namespace dbhelp
             {
                 item_Text += SepString + lst[i].Text;
             }
-            return item_Text.Substring(1);
+            return item_Text.Substring(SepString.Length);
         }
         public string get_ctext(List<c_value_Text> lst)
         {
@@ -74,7 +74,7 @@ namespace dbhelp
             {
                 c_value += SepString + lst[i].Value;
             }
-            return c_value.Substring(1);
+            return c_value.Substring(SepString.Length);
         }
         public string get_cValue(List<c_value_Text> lst)
         {

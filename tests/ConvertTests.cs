@@ -62,8 +62,9 @@ namespace dbhelp.Tests
             Assert.Equal("1,2", helpList.get_string_List_cValueText_Value(lst));
             Assert.Equal("pen,ink", helpList.get_string_List_cValueText_Text(lst));
             Assert.Equal("", helpList.get_string_List_cValueText_Value(new List<c_value_Text>()));
-            Assert.Equal("1;2", new c_value_Text().get_cValue(lst, ";"));
+            Assert.Equal("1; 2", new c_value_Text().get_cValue(lst, "; "));
             Assert.Equal("pen,ink", new c_value_Text().get_ctext(lst));
+            Assert.Equal("pen - ink", new c_value_Text().get_ctext(lst, " - "));
         }
 
         [Fact]
