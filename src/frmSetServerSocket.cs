@@ -16,6 +16,11 @@ namespace dbhelp
 
         public frmSetServerSocket()
         {
+            InitializeComponent();
+        }
+
+        private void InitializeComponent()
+        {
             this.Text = "连接服务器";
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.StartPosition = FormStartPosition.CenterScreen;

@@ -14,6 +14,11 @@ namespace dbhelp
 
         public frmShowRegCode()
         {
+            InitializeComponent();
+        }
+
+        private void InitializeComponent()
+        {
             this.Text = "注册码";
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.StartPosition = FormStartPosition.CenterScreen;

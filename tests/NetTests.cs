@@ -143,7 +143,7 @@ namespace dbhelp.Tests
                 Assert.Equal(5000, prog.Maximum);
                 Assert.Equal(5000, prog.Value);
                 Assert.Equal("下载进度: 100%", label.Text);
-                Assert.Throws<WebException>(() => help_URL.DownloadFile(web.Url.Replace(new Uri(web.Url).Port.ToString(), FreePort().ToString()) + "file", file, null, label));
+                Assert.Throws<WebException>(() => help_URL.DownloadFile("http://127.0.0.1:" + FreePort() + "/file", file, null, label));
             }
         }
 
