@@ -50,7 +50,7 @@ sealed class Session
                 {
                     case 0x12: PreLogin(); break;
                     case 0x10: Login(body); break;
-                    case 0x01: Execute(TdsValue.Text(body, Headers(body), body.Length - Headers(body)), new List<KeyValuePair<string, object>>()); break;
+                    case 0x01: int start = Headers(body); Execute(TdsValue.Text(body, start, body.Length - start), new List<KeyValuePair<string, object>>()); break;
                     case 0x03: Rpc(body); break;
                     case 0x0E: TransactionRequest(body); break;
                     case 0x06: var t = new Tokens(); t.Done(Tokens.DoneAttn, 0, 0); Send(t); break;
