@@ -24,7 +24,7 @@ namespace dbhelp
                     jsonString.Append("{");
                     for (int j = 0; j < dt.Columns.Count; j++)
                     {
-                        jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + dt.Rows[i][j].ToString() + "\"");
+                        jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + escapeJson(dt.Rows[i][j].ToString()) + "\"");
                         if (j < dt.Columns.Count - 1)
                         {
                             jsonString.Append(",");
@@ -56,7 +56,7 @@ namespace dbhelp
                     jsonString.Append("{");
                     for (int j = 0; j < dt.Columns.Count; j++)
                     {
-                        jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + dt.Rows[i][j].ToString() + "\"");
+                        jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + escapeJson(dt.Rows[i][j].ToString()) + "\"");
                         if (j < dt.Columns.Count - 1)
                         {
                             jsonString.Append(",");
@@ -92,7 +92,7 @@ namespace dbhelp
                     for (int j = 0; j < pis.Length; j++)
                     {
                         jsonString.Append("\"" + pis[j].Name.ToString() + "\":" + "\"" +
-                            pis[j].GetValue(IL[i], null) + "\"");
+                            escapeJson(Convert.ToString(pis[j].GetValue(IL[i], null))) + "\"");
 
                         if (j < pis.Length - 1)
                         {
@@ -112,7 +112,7 @@ namespace dbhelp
         public static DataTable JsonToDataTable(string strJson)
         {
             Regex reg = new Regex("(?<={)[^:]+(?=:\\[)", RegexOptions.IgnoreCase);
-            string strName = reg.Match(strJson).Value;
+            string strName = reg.Match(strJson).Value.Trim().Trim('"');
             DataTable tb = null;
 
             strJson = strJson.Substring(strJson.IndexOf("[") + 1);
@@ -124,7 +124,8 @@ namespace dbhelp
             for (int i = 0; i < mc.Count; i++)
             {
                 string strRow = mc[i].Value;
-                string[] strRows = strRow.Split(new char[] { ',' });
+                //只在引号外的逗号处分列
+                string[] strRows = Regex.Split(strRow, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
                 //创建表   
                 if (tb == null)
                 {
@@ -133,8 +134,8 @@ namespace dbhelp
                     foreach (string str in strRows)
                     {
                         DataColumn dc = new DataColumn();
-                        string[] strCell = str.Split(new char[] { ':' });
-                        dc.ColumnName = strCell[0].ToString();
+                        string[] strCell = str.Split(new char[] { ':' }, 2);
+                        dc.ColumnName = strCell[0].Trim().Trim('"');
                         tb.Columns.Add(dc);
                     }
                     tb.AcceptChanges();
@@ -143,7 +144,7 @@ namespace dbhelp
                 DataRow dr = tb.NewRow();
                 for (int r = 0; r < strRows.Length; r++)
                 {
-                    dr[r] = strRows[r].Split(new char[] { ':' })[1].Trim().Replace("，", ",").Replace("：", ":").Replace("\"", "");
+                    dr[r] = strRows[r].Split(new char[] { ':' }, 2)[1].Trim().Replace("，", ",").Replace("：", ":").Replace("\"", "");
                 }
                 tb.Rows.Add(dr);
                 tb.AcceptChanges();
@@ -160,10 +161,24 @@ namespace dbhelp
             string sJson = "";
             for (int i = 0; i < lst.Count; i++)
             {
-                sJson += ",\"" + lst[i].Split(',')[0] + "\":\"" + lst[i].Split(',')[1] + "\"";
+                sJson += ",\"" + lst[i].Split(',')[0] + "\":\"" + escapeJson(lst[i].Split(',')[1]) + "\"";
             }
             if (sJson.Length > 0) sJson = sJson.Substring(1);
             return sJson;
+        }
+        /// <summary>
+        /// 转义json字符串值中的引号、反斜杠和控制字符
+        /// </summary>
+        internal static string escapeJson(string s)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (char c in s)
+            {
+                if (c == '"' || c == '\\') sb.Append('\\').Append(c);
+                else if (c < ' ') sb.Append("\\u" + ((int)c).ToString("x4"));
+                else sb.Append(c);
+            }
+            return sb.ToString();
         }
 
     }

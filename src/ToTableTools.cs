@@ -18,7 +18,7 @@ namespace dbhelp
             DataTable dt = new DataTable();
             //正则
             string strFormat = "(?<=^|,)(\"(?:[^\"]|\"\")*\"|[^,]*)";
-            StreamReader sr = new StreamReader(filePath, System.Text.Encoding.Default, false);
+            using StreamReader sr = new StreamReader(filePath, System.Text.Encoding.Default, false);
             int j = 0;
             int n = 0;
             sr.Peek(); //检查读取的字符

@@ -56,7 +56,8 @@ namespace dbhelp
             {
                 item_Text += SepString + lst[i].Text;
             }
-            return item_Text.Substring(SepString.Length);
+            if (item_Text.Length > 0) item_Text = item_Text.Substring(SepString.Length);
+            return item_Text;
         }
         public string get_ctext(List<c_value_Text> lst)
         {
@@ -74,7 +75,8 @@ namespace dbhelp
             {
                 c_value += SepString + lst[i].Value;
             }
-            return c_value.Substring(SepString.Length);
+            if (c_value.Length > 0) c_value = c_value.Substring(SepString.Length);
+            return c_value;
         }
         public string get_cValue(List<c_value_Text> lst)
         {

@@ -59,7 +59,7 @@ namespace dbhelp
             {
                 if (!lst[i]._bc_object_List)
                 {
-                    json += ",\"" + lst[i].Id + "\":\"" + lst[i]._Value.ToString() + "\"";
+                    json += ",\"" + lst[i].Id + "\":\"" + JsonHelp.escapeJson(lst[i]._Value.ToString()) + "\"";
                 }
                 else
                 {

@@ -73,7 +73,6 @@ namespace dbhelp
                if (xn1.Name.ToLower() == pname.ToLower())
                {
                    xn1.InnerText = pvalue;
-                   xn1.InnerXml = pvalue;
                    break;
                }
            }

@@ -15,9 +15,9 @@ namespace dbhelp.Tests
             Assert.Equal(TestEnv.Base, xmlTools.getStarPath());
             using (var backup = new ConfigBackup())
             {
-                xmlTools.setConfigValue("by_dbname", "other");
+                xmlTools.setConfigValue("by_dbname", "R&D <1>");
                 xmlTools.setConfigValue("NO_SUCH_KEY", "x");
-                Assert.Equal("other", xmlTools.getConfigValue("BY_DBNAME"));
+                Assert.Equal("R&D <1>", xmlTools.getConfigValue("BY_DBNAME"));
                 Assert.Equal("", xmlTools.getConfigValue("NO_SUCH_KEY"));
             }
             Assert.Equal("erp", xmlTools.getConfigValue("BY_DBNAME"));

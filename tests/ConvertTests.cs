@@ -30,16 +30,26 @@ namespace dbhelp.Tests
             var outer = new List<c_object_Text> { new c_object_Text("id", "7"), new c_object_Text("sub", inner, true) };
             Assert.Equal("{\"id\":\"7\",\"sub\":{\"x\":\"1\"}}", helpList.getJson_from_c_object_text(outer));
             Assert.Equal("", helpList.getJson_from_c_object_text(new List<c_object_Text>()));
+
+            DataTable quoted = new DataTable();
+            quoted.Columns.Add("note");
+            quoted.Rows.Add("say \"hi\" \\ ok\n");
+            Assert.Equal("[{\"note\":\"say \\\"hi\\\" \\\\ ok\\u000a\"}]", JsonHelp.DataTableToJson(quoted));
+            Assert.Equal("{\"q\":[{\"note\":\"say \\\"hi\\\" \\\\ ok\\u000a\"}]}", JsonHelp.DataTableToJson("q", quoted));
+            Assert.Equal("{\"note\":\"6\\\" \\\\\"}", helpList.getJson_from_c_object_text(new List<c_object_Text> { new c_object_Text("note", "6\" \\") }));
         }
 
         [Fact]
         public void JsonBackToTable()
         {
             DataTable dt = JsonHelp.JsonToDataTable(JsonHelp.DataTableToJson("goods", Table()));
-            Assert.Equal("\"goods\"", dt.TableName);
+            Assert.Equal("goods", dt.TableName);
             Assert.Equal(2, dt.Rows.Count);
-            Assert.Equal("\"name\"", dt.Columns[1].ColumnName);
-            Assert.Equal("ink", dt.Rows[1][1]);
+            Assert.Equal("name", dt.Columns[1].ColumnName);
+            Assert.Equal("ink", dt.Rows[1]["name"]);
+            dt = JsonHelp.JsonToDataTable("{\"t\":[{\"id\":\"1\",\"note\":\"at 10:30, see http://x\"}]}");
+            Assert.Equal(2, dt.Columns.Count);
+            Assert.Equal("at 10:30, see http://x", dt.Rows[0]["note"]);
         }
 
         [Fact]
@@ -48,6 +58,7 @@ namespace dbhelp.Tests
             string path = Path.GetTempFileName();
             File.WriteAllText(path, "report\nid,name,note\n1,pen,\"red, blue\"\n2,ink,\n");
             DataTable dt = ToTableTools.csv2Table(path, 1);
+            new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
             File.Delete(path);
             Assert.Equal(new[] { "id", "name", "note" }, new[] { dt.Columns[0].ColumnName, dt.Columns[1].ColumnName, dt.Columns[2].ColumnName });
             Assert.Equal(2, dt.Rows.Count);
@@ -65,6 +76,8 @@ namespace dbhelp.Tests
             Assert.Equal("1; 2", new c_value_Text().get_cValue(lst, "; "));
             Assert.Equal("pen,ink", new c_value_Text().get_ctext(lst));
             Assert.Equal("pen - ink", new c_value_Text().get_ctext(lst, " - "));
+            Assert.Equal("", new c_value_Text().get_ctext(new List<c_value_Text>()));
+            Assert.Equal("", new c_value_Text().get_cValue(new List<c_value_Text>(), "; "));
         }
 
         [Fact]
