@@ -326,11 +326,18 @@ namespace dbhelp
 
             SqlDataReader mr = db.GetReader(sql);
             List<string> idList = new List<string>();
-            while (mr.Read())
+            try
             {
-                idList.Add(mr[0].ToString());
+                while (mr.Read())
+                {
+                    idList.Add(mr[0].ToString());
+                }
             }
-            db.free();
+            finally
+            {
+                mr.Close();
+                db.free();
+            }
             return idList;
         }
 
@@ -483,7 +490,7 @@ namespace dbhelp
          /// <returns></returns>
          public static int getRowIndex(DataTable dt, string rowFilterWhere)
          {
-             DataView dv = dt.DefaultView;
+             DataView dv = new DataView(dt);
              dv.RowFilter = rowFilterWhere;
 
              if (dv.Count > 0)
@@ -737,11 +744,13 @@ namespace dbhelp
             string str = "";
             Uri uri = new Uri(url);
             HttpWebRequest hwr = (HttpWebRequest)HttpWebRequest.Create(uri);
-            HttpWebResponse wb = (HttpWebResponse)hwr.GetResponse();
-            Stream resStream = wb.GetResponseStream();
-            StreamReader srd = new StreamReader(resStream, System.Text.Encoding.UTF8);
+            using (HttpWebResponse wb = (HttpWebResponse)hwr.GetResponse())
+            {
+                Stream resStream = wb.GetResponseStream();
+                StreamReader srd = new StreamReader(resStream, System.Text.Encoding.UTF8);
 
-            str = srd.ReadToEnd();
+                str = srd.ReadToEnd();
+            }
             return str;
         }
         /// <summary>
@@ -754,10 +763,12 @@ namespace dbhelp
         {
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
             httpWebRequest.Method = "GET";
-            HttpWebResponse myResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-            StreamReader reader = new StreamReader(myResponse.GetResponseStream(),encoding);
+            using (HttpWebResponse myResponse = (HttpWebResponse)httpWebRequest.GetResponse())
+            {
+                StreamReader reader = new StreamReader(myResponse.GetResponseStream(),encoding);
 
-            return reader.ReadToEnd();
+                return reader.ReadToEnd();
+            }
         }
     }
 

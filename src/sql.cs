@@ -166,10 +166,10 @@ namespace dbhelp
 
         public bool IsHasRows(string strSql)
         {
-            // The reader is returned by GetReader with CloseConnection, but it is not disposed
-            // here, so the shared connection stays open until the next call closes it.
-            SqlDataReader thisrs = GetReader(strSql);
-            return thisrs.HasRows;
+            using (SqlDataReader thisrs = GetReader(strSql))
+            {
+                return thisrs.HasRows;
+            }
 
         }
         public DataTable GetDataTable(string strSql)
@@ -286,8 +286,7 @@ namespace dbhelp
             }
             catch (Exception ex)
             {
-
-                // When a send or connect fails, the socket is not closed on this path.
+                clientSock.Close();
                 return "";
             }
         }
@@ -301,8 +300,13 @@ namespace dbhelp
             {
                 //2.数组存储接收到的数据
                 byte[] buff = new byte[1024 * 1024];
-                //3.调用Receive方法,返回一个实际接收到的字节数
-                int len = client.Receive(buff);
+                //3.调用Receive方法,直到服务器关闭连接,累计实际接收到的字节数
+                int len = 0;
+                int n;
+                while ((n = client.Receive(buff, len, buff.Length - len, System.Net.Sockets.SocketFlags.None)) > 0)
+                {
+                    len += n;
+                }
                 //4.解析数据
                 //将数据转化成字符串类型
                 strMsg = System.Text.Encoding.UTF8.GetString(buff, 0, len);

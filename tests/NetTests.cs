@@ -75,7 +75,8 @@ namespace dbhelp.Tests
         }
 
         /// <summary>
-        /// Answers one request on a TcpListener on 127.0.0.1 with the given text; returns the port
+        /// Answers one request on a TcpListener on 127.0.0.1 with the given text, sent in two parts
+        /// a moment apart, and closes; returns the port
         /// and, through the task's result, the request it got.
         /// </summary>
         public static System.Threading.Tasks.Task<string> AnswerOnce(string answer, out int port)
@@ -90,7 +91,9 @@ namespace dbhelp.Tests
                     byte[] buf = new byte[1024];
                     int n = c.GetStream().Read(buf, 0, buf.Length);
                     byte[] a = Encoding.UTF8.GetBytes(answer);
-                    c.GetStream().Write(a, 0, a.Length);
+                    c.GetStream().Write(a, 0, a.Length / 2);
+                    Thread.Sleep(100);
+                    c.GetStream().Write(a, a.Length / 2, a.Length - a.Length / 2);
                     l.Stop();
                     return Encoding.UTF8.GetString(buf, 0, n);
                 }
@@ -106,8 +109,15 @@ namespace dbhelp.Tests
                 CookieCollection cookies = new CookieCollection();
                 cookies.Add(new Cookie("sid", "9", "/", "127.0.0.1"));
                 Assert.Equal("GET  cookie=sid=9", help_URL.CreateGetHttpResponse(web.Url + "echo", null, cookies));
-                Assert.Equal("GET  cookie=", webHelp.GetUrl_Info(web.Url + "echo"));
-                Assert.Equal("GET  cookie=", webHelp.GetUrl_Info(web.Url + "echo", Encoding.UTF8));
+                var fetches = System.Threading.Tasks.Task.Run(() =>
+                {
+                    for (int i = 0; i < 3; i++)
+                    {
+                        Assert.Equal("GET  cookie=", webHelp.GetUrl_Info(web.Url + "echo"));
+                        Assert.Equal("GET  cookie=", webHelp.GetUrl_Info(web.Url + "echo", Encoding.UTF8));
+                    }
+                });
+                Assert.True(fetches.Wait(10000));
                 Assert.Throws<ArgumentNullException>(() => help_URL.CreateGetHttpResponse("", null, null));
             }
         }

@@ -21,7 +21,7 @@ namespace dbhelp.Tests
                 help_sql.ExceSql("drop table if exists " + table);
             }
             help_sql.ExceSql(File.ReadAllText(xmlTools.getStarPath() + "schema.sql"));
-            help_sql.ExceSql("create table goods(id int identity(1,1) primary key, name nvarchar(50), price decimal(18,2), made datetime, active bit, qty int)");
+            help_sql.ExceSql("create table goods(id int identity(1,1) primary key, name nvarchar(50), price decimal(18,2), made datetime, active bit, qty int, rate decimal(28,8))");
         }
     }
 
@@ -53,6 +53,8 @@ namespace dbhelp.Tests
 
             DataTable dt = help_sql.GetTable(Db, "select name, qty from goods order by name");
             Assert.Equal("[{\"name\":\"ink\",\"qty\":\"4\"},{\"name\":\"pen\",\"qty\":\"3\"}]", JsonHelp.DataTableToJson(dt));
+            Assert.Equal(1, help_sql.getRowIndex(dt, "name='pen'"));
+            Assert.Equal(2, dt.DefaultView.Count);
             Assert.Equal(new List<string> { "ink", "pen" }, help_sql.getIdList(Db, "select name from goods order by name"));
             DataSet ds = help_sql.getDataSet(Db, "select name from goods; select qty from goods");
             Assert.Equal(2, ds.Tables.Count);
@@ -105,6 +107,7 @@ namespace dbhelp.Tests
             w._col.Add(new UserColumn("made", UserColumn.coltype.DateTime, true, "2024-03-05 10:00"));
             w._col.Add(new UserColumn("active", UserColumn.coltype.Bit, false, "True"));
             w._col.Add(new UserColumn("qty", UserColumn.coltype.Int, true, "x"));
+            w._col.Add(new UserColumn("rate", UserColumn.coltype.Decimal8, false, "1,234.123456789"));
             string id = w.addRecord(Db);
             Assert.NotEqual("", id);
             DataTable dt = help_sql.GetTable("select * from goods where id=" + id);
@@ -113,13 +116,16 @@ namespace dbhelp.Tests
             Assert.Equal(new DateTime(2024, 3, 5), Convert.ToDateTime(dt.Rows[0]["made"]));
             Assert.True(sString.toBoolen(dt.Rows[0]["active"].ToString()));
             Assert.Equal(DBNull.Value, dt.Rows[0]["qty"]);
+            Assert.Equal(1234.12345679m, sString.toDecimal(dt.Rows[0]["rate"]));
 
             UserTableWriter fixedId = new UserTableWriter();
             fixedId._tablename = "goods";
             fixedId._col.Add(new UserColumn("id", UserColumn.coltype.Int, false, "500"));
             fixedId._col.Add(new UserColumn("name", "ink"));
+            fixedId._col.Add(new UserColumn("rate", UserColumn.coltype.Decimal7, false, "2,000.123456789"));
             Assert.Equal("", fixedId.addRecord_IDENTITY_on(Db));
             Assert.Equal("ink", help_sql.GetValue("select name from goods where id=500"));
+            Assert.Equal(2000.1234568m, help_sql.GetValueDecimal(Db, "select rate from goods where id=500"));
             Assert.NotEqual("", fixedId.addRecord_IDENTITY_on(Db));
 
             UserTableWriter up = new UserTableWriter();

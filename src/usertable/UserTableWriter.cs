@@ -176,6 +176,24 @@ namespace dbhelp.usertable
                     case UserColumn.coltype.Decimal6:
                         tmpValue = toDecimal(tmpValue, _col[i]._bNull, 6);
                         break;
+                    case UserColumn.coltype.Decimal7:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 7);
+                        break;
+                    case UserColumn.coltype.Decimal8:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 8);
+                        break;
+                    case UserColumn.coltype.Decimal9:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 9);
+                        break;
+                    case UserColumn.coltype.Decimal10:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 10);
+                        break;
+                    case UserColumn.coltype.Decimal11:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 11);
+                        break;
+                    case UserColumn.coltype.Decimal12:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 12);
+                        break;
                     case UserColumn.coltype.Bit:
                         tmpValue = toBit(tmpValue);
                         break;
@@ -243,6 +261,24 @@ namespace dbhelp.usertable
                         break;
                     case UserColumn.coltype.Decimal6:
                         tmpValue = toDecimal(tmpValue, _col[i]._bNull, 6);
+                        break;
+                    case UserColumn.coltype.Decimal7:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 7);
+                        break;
+                    case UserColumn.coltype.Decimal8:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 8);
+                        break;
+                    case UserColumn.coltype.Decimal9:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 9);
+                        break;
+                    case UserColumn.coltype.Decimal10:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 10);
+                        break;
+                    case UserColumn.coltype.Decimal11:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 11);
+                        break;
+                    case UserColumn.coltype.Decimal12:
+                        tmpValue = toDecimal(tmpValue, _col[i]._bNull, 12);
                         break;
                     case UserColumn.coltype.Bit:
                         tmpValue = toBit(tmpValue);
