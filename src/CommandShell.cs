@@ -27,15 +27,17 @@ namespace dbhelp
                 {
                     if (process.Start())//开始进程
                     {
+                        //等待的同时读取输出,输出多时进程不会因管道写满而停住
+                        System.Threading.Tasks.Task<string> read = process.StandardOutput.ReadToEndAsync();
                         if (seconds == 0)
                         {
                             process.WaitForExit();//这里无限等待进程结束
                         }
                         else
                         {
-                            process.WaitForExit(seconds); //等待进程结束，等待时间为指定的毫秒
+                            process.WaitForExit(seconds * 1000); //等待进程结束，等待时间为指定的秒数
                         }
-                        output = process.StandardOutput.ReadToEnd();//读取进程的输出
+                        output = read.Result;//读取进程的输出
                     }
                 }
                 catch

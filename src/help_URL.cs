@@ -161,11 +161,13 @@ namespace dbhelp
                 request.CookieContainer = new CookieContainer();
                 request.CookieContainer.Add(cookies);
             }
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-            string result = sr.ReadToEnd();
-            sr.Close();
-            return result;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            {
+                StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
+                string result = sr.ReadToEnd();
+                sr.Close();
+                return result;
+            }
         }
         #endregion
         #endregion
@@ -261,14 +263,14 @@ namespace dbhelp
             try
             {
                 HttpWebRequest Myrq = (HttpWebRequest)WebRequest.Create(URL);
-                HttpWebResponse myrp = (HttpWebResponse)Myrq.GetResponse();
+                using HttpWebResponse myrp = (HttpWebResponse)Myrq.GetResponse();
                 long totalBytes = myrp.ContentLength;
-                if (prog != null)
+                if (prog != null && totalBytes >= 0)
                 {
                     prog.Maximum = (int)totalBytes;
                 }
                 Stream st = myrp.GetResponseStream();
-                Stream so = new FileStream(savefilename, FileMode.Create);
+                using Stream so = new FileStream(savefilename, FileMode.Create);
                 long totalDownloadedByte = 0;
                 byte[] by = new byte[1024];
                 int osize = st.Read(by, 0, (int)by.Length);
@@ -277,7 +279,7 @@ namespace dbhelp
                     totalDownloadedByte = osize + totalDownloadedByte;
                     System.Windows.Forms.Application.DoEvents();
                     so.Write(by, 0, osize);
-                    if (prog != null)
+                    if (prog != null && totalBytes >= 0)
                     {
                         prog.Value = (int)totalDownloadedByte;
                     }

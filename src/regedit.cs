@@ -22,8 +22,8 @@ namespace dbhelp
             try
             {
                 RegistryKey HKML = Registry.LocalMachine;
-                RegistryKey software = HKML.OpenSubKey("SOFTWARE", true);
-                RegistryKey aimdir = software.OpenSubKey(_appName, true);
+                RegistryKey software = HKML.OpenSubKey("SOFTWARE");
+                RegistryKey aimdir = software.OpenSubKey(_appName);
                 registData = aimdir.GetValue(name).ToString();
             }
             catch (Exception e)
@@ -57,6 +57,7 @@ namespace dbhelp
                 if (aimKey == name)
                     aimdir.DeleteSubKeyTree(name);
             }
+            aimdir.DeleteValue(name, false);
 
         }
         /// <summary>
@@ -70,8 +71,8 @@ namespace dbhelp
             try
             {
                 RegistryKey HKCU = Registry.LocalMachine;
-                RegistryKey software = HKCU.OpenSubKey("SOFTWARE", true);
-                RegistryKey aimdir = software.OpenSubKey(_appName, true);
+                RegistryKey software = HKCU.OpenSubKey("SOFTWARE");
+                RegistryKey aimdir = software.OpenSubKey(_appName);
                 string[] keyNames = aimdir.GetValueNames();
                 foreach (string keyName in keyNames)
                 {
@@ -129,6 +130,7 @@ namespace dbhelp
                 if (aimKey == name)
                     aimdir.DeleteSubKeyTree(name);
             }
+            aimdir.DeleteValue(name, false);
 
         }
         /// <summary>

@@ -67,6 +67,8 @@ namespace dbhelp.Tests
             Assert.False(reg.IsRegeditExit_CurrentUser("missing"));
             Assert.Equal("/opt/app", reg.GetRegistData_CurrentUser("path"));
             Assert.Equal("", reg.GetRegistData_CurrentUser("missing"));
+            reg.DeleteRegist_CurrentUser("path");
+            Assert.False(reg.IsRegeditExit_CurrentUser("path"));
             Assert.False(new regedit("DBHELP_NO_SUCH_APP").IsRegeditExit_CurrentUser("path"));
 
             bySettings.setAppInstallPath("dbhelp_test_app");

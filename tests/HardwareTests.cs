@@ -36,6 +36,9 @@ namespace dbhelp.Tests
             Assert.Equal("hello", CommandShell.RunCommand("echo hello").Trim());
             Assert.Equal("", CommandShell.RunCommand(""));
             Assert.Equal("", CommandShell.Execute(null, 0));
+            var big = System.Threading.Tasks.Task.Run(() => CommandShell.Execute("head -c 200000 /dev/zero | tr '\\0' x", 0));
+            Assert.True(big.Wait(10000));
+            Assert.Equal(200000, big.Result.Length);
         }
     }
 }
