@@ -125,7 +125,7 @@ namespace dbhelp
             {
                 string strRow = mc[i].Value;
                 //只在引号外的逗号处分列
-                string[] strRows = Regex.Split(strRow, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
+                string[] strRows = Regex.Split(strRow, @",(?=(?:(?:[^""\\]|\\.)*""(?:[^""\\]|\\.)*"")*(?:[^""\\]|\\.)*$)");
                 //创建表   
                 if (tb == null)
                 {
@@ -144,7 +144,7 @@ namespace dbhelp
                 DataRow dr = tb.NewRow();
                 for (int r = 0; r < strRows.Length; r++)
                 {
-                    dr[r] = strRows[r].Split(new char[] { ':' }, 2)[1].Trim().Replace("，", ",").Replace("：", ":").Replace("\"", "");
+                    dr[r] = unescapeJson(Regex.Replace(strRows[r].Split(new char[] { ':' }, 2)[1].Trim().Replace("，", ",").Replace("：", ":"), "^\"(.*)\"$", "$1", RegexOptions.Singleline));
                 }
                 tb.Rows.Add(dr);
                 tb.AcceptChanges();
@@ -179,6 +179,19 @@ namespace dbhelp
                 else sb.Append(c);
             }
             return sb.ToString();
+        }
+        /// <summary>
+        /// 还原json字符串值中的转义字符,不认识的保持原样
+        /// </summary>
+        internal static string unescapeJson(string s)
+        {
+            return Regex.Replace(s, @"\\(u[0-9a-fA-F]{4}|[""\\/bfnrt])", m =>
+            {
+                string e = m.Groups[1].Value;
+                if (e.Length == 5) return ((char)Convert.ToInt32(e.Substring(1), 16)).ToString();
+                int k = "bfnrt".IndexOf(e);
+                return k >= 0 ? "\b\f\n\r\t".Substring(k, 1) : e;
+            });
         }
 
     }

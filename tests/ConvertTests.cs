@@ -47,9 +47,12 @@ namespace dbhelp.Tests
             Assert.Equal(2, dt.Rows.Count);
             Assert.Equal("name", dt.Columns[1].ColumnName);
             Assert.Equal("ink", dt.Rows[1]["name"]);
-            dt = JsonHelp.JsonToDataTable("{\"t\":[{\"id\":\"1\",\"note\":\"at 10:30, see http://x\"}]}");
+            DataTable notes = Table();
+            notes.Rows[0]["name"] = "at 10:30, \"C:\\erp\"\n";
+            dt = JsonHelp.JsonToDataTable(JsonHelp.DataTableToJson("t", notes));
             Assert.Equal(2, dt.Columns.Count);
-            Assert.Equal("at 10:30, see http://x", dt.Rows[0]["note"]);
+            Assert.Equal("at 10:30, \"C:\\erp\"\n", dt.Rows[0]["name"]);
+            Assert.Equal("ink", dt.Rows[1]["name"]);
         }
 
         [Fact]
