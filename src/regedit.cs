@@ -6,7 +6,7 @@ namespace dbhelp
 {
     public class regedit
     {
-        //save reg in lcoal machine
+        //save reg in local machine
         private string _appName = "EVMETO_SOFT";
         public regedit(string appname)
         {
@@ -21,8 +21,8 @@ namespace dbhelp
             string registData = "";
             try
             {
-                RegistryKey HKML = Registry.LocalMachine;
-                RegistryKey software = HKML.OpenSubKey("SOFTWARE");
+                RegistryKey HKLM = Registry.LocalMachine;
+                RegistryKey software = HKLM.OpenSubKey("SOFTWARE");
                 RegistryKey aimdir = software.OpenSubKey(_appName);
                 registData = aimdir.GetValue(name).ToString();
             }
@@ -36,8 +36,8 @@ namespace dbhelp
         {
             try
             {
-                RegistryKey HKML = Registry.LocalMachine;
-                RegistryKey software = HKML.OpenSubKey("SOFTWARE", true);
+                RegistryKey HKLM = Registry.LocalMachine;
+                RegistryKey software = HKLM.OpenSubKey("SOFTWARE", true);
                 RegistryKey aimdir = software.CreateSubKey(_appName);
                 aimdir.SetValue(name, tovalue);
             }
@@ -48,8 +48,8 @@ namespace dbhelp
         }
         public void DeleteRegist_localMachine(string name)
         {
-            RegistryKey HKML = Registry.LocalMachine;
-            RegistryKey software = HKML.OpenSubKey("SOFTWARE", true);
+            RegistryKey HKLM = Registry.LocalMachine;
+            RegistryKey software = HKLM.OpenSubKey("SOFTWARE", true);
             RegistryKey aimdir = software.OpenSubKey(_appName, true);
             string[] aimnames = aimdir.GetSubKeyNames();
             foreach (string aimKey in aimnames)
@@ -67,19 +67,19 @@ namespace dbhelp
         /// <returns></returns>
         public bool IsRegeditExit_localMachine(string name)
         {
-            bool _exit = false;
+            bool exists = false;
             try
             {
-                RegistryKey HKCU = Registry.LocalMachine;
-                RegistryKey software = HKCU.OpenSubKey("SOFTWARE");
+                RegistryKey HKLM = Registry.LocalMachine;
+                RegistryKey software = HKLM.OpenSubKey("SOFTWARE");
                 RegistryKey aimdir = software.OpenSubKey(_appName);
                 string[] keyNames = aimdir.GetValueNames();
                 foreach (string keyName in keyNames)
                 {
                     if (keyName == name)
                     {
-                        _exit = true;
-                        return _exit;
+                        exists = true;
+                        return exists;
                     }
                 }
             }
@@ -87,15 +87,15 @@ namespace dbhelp
             {
                 filehelp.txtWrite(e.Message + "\r\n" + e.StackTrace, "c:\\dbhelp_err.txt");
             }
-            return _exit;
+            return exists;
         }
         public string GetRegistData_CurrentUser(string name)
         {
             string registData = "";
             try
             {
-                RegistryKey HKML = Registry.CurrentUser;
-                RegistryKey software = HKML.OpenSubKey("SOFTWARE", true);
+                RegistryKey HKCU = Registry.CurrentUser;
+                RegistryKey software = HKCU.OpenSubKey("SOFTWARE", true);
                 RegistryKey aimdir = software.OpenSubKey(_appName, true);
                 registData = aimdir.GetValue(name).ToString();
             }
@@ -140,7 +140,7 @@ namespace dbhelp
         /// <returns></returns>
         public bool IsRegeditExit_CurrentUser(string name)
         {
-            bool _exit = false;
+            bool exists = false;
             try
             {
                 RegistryKey HKCU = Registry.CurrentUser;
@@ -151,8 +151,8 @@ namespace dbhelp
                 {
                     if (keyName == name)
                     {
-                        _exit = true;
-                        return _exit;
+                        exists = true;
+                        return exists;
                     }
                 }
             }
@@ -160,7 +160,7 @@ namespace dbhelp
             {
                 filehelp.txtWrite(e.Message + "\r\n" + e.StackTrace, "c:\\dbhelp_err.txt");
             }
-            return _exit;
+            return exists;
         }
     }
 }
