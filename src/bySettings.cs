@@ -21,15 +21,15 @@ namespace dbhelp
         public static bool setClientRegCode(string regCode)
         {
             string strCode = DES.DecryptDES(regCode);
-            string[] ss1 = strCode.Split(';');
-            if (ss1.Length >= 5)
+            string[] parts = strCode.Split(';');
+            if (parts.Length >= 5)
             {
-                string server = ss1[1];
-                string appname = ss1[2];
-                string uid = DES.EncryptDES(ss1[3]);
+                string server = parts[1];
+                string uid = parts[2];
+                string pwd = DES.EncryptDES(parts[3]);
                 xmlTools.setConfigValue("BY_SERVER", server);
-                xmlTools.setConfigValue("BY_UID", appname);
-                xmlTools.setConfigValue("BY_CODE", uid);
+                xmlTools.setConfigValue("BY_UID", uid);
+                xmlTools.setConfigValue("BY_CODE", pwd);
                 return true;
             }
             return false;
@@ -44,10 +44,10 @@ namespace dbhelp
         {
             //www.;100005;datebase;1000;jlf
             string server = xmlTools.getConfigValue("BY_SERVER");
-            string uid = DES.DecryptDES(xmlTools.getConfigValue("BY_CODE"));
-            string appname = xmlTools.getConfigValue("BY_UID");
-            string str1 = "www.;" + server + ";" + appname + ";" + uid + ";jlf";
-            return DES.EncryptDES(str1);
+            string pwd = DES.DecryptDES(xmlTools.getConfigValue("BY_CODE"));
+            string uid = xmlTools.getConfigValue("BY_UID");
+            string strCode = "www.;" + server + ";" + uid + ";" + pwd + ";jlf";
+            return DES.EncryptDES(strCode);
         }
         public static void setAppInstallPath(string appName)
         {
@@ -92,13 +92,11 @@ namespace dbhelp
         }
         public static erpValue getAppValue()
         {
-            string aii = xmlTools.getConfigValue("APP_NAME");
-            return getErpValue(aii);
+            return getErpValue(xmlTools.getConfigValue("APP_NAME"));
         }
         public static void setAppValue(erpValue my)
         {
-            string aii = xmlTools.getConfigValue("APP_NAME");
-            AppDomain.CurrentDomain.SetData(aii, my);
+            AppDomain.CurrentDomain.SetData(xmlTools.getConfigValue("APP_NAME"), my);
         }
         /// <summary>
         /// 获取系统参数配置
