@@ -13,9 +13,9 @@ namespace dbhelp.usertable
         public string _tablename;
         public List<UserColumn> _col = new List<UserColumn>();
         public string _where = "";
-        string toChars(string tmpValue, bool p, int length)
+        string toChars(string tmpValue, bool bNull, int length)
         {
-            if (p && tmpValue.Trim() == "")
+            if (bNull && tmpValue.Trim() == "")
             {
                 return "NULL";
             }
@@ -35,16 +35,16 @@ namespace dbhelp.usertable
                 }
             }
         }
-        string toDouble(string tmpVule, bool p)
+        string toDouble(string strValue, bool bNull)
         {
             double tmpValue;
             try
             {
-                tmpValue = Convert.ToDouble(tmpVule);
+                tmpValue = Convert.ToDouble(strValue);
             }
             catch (System.Exception ee)
             {
-                if (p)
+                if (bNull)
                 {
                     return "NULL";
                 }
@@ -53,20 +53,20 @@ namespace dbhelp.usertable
             return tmpValue.ToString().Replace(",", "");
         }
 
-        string toDateTime(string tmpVule, bool p)
+        string toDateTime(string strValue, bool bNull)
         {
-            if (tmpVule.Trim() == "" && p)
+            if (strValue.Trim() == "" && bNull)
             {
                 return "NULL";
             }
             DateTime tmpValue;
             try
             {
-                tmpValue = sString.toDateV2(tmpVule);
+                tmpValue = sString.toDateV2(strValue);
             }
             catch (System.Exception ee)
             {
-                if (p)
+                if (bNull)
                 {
                     return "NULL";
                 }
@@ -75,21 +75,21 @@ namespace dbhelp.usertable
             return "'" + tmpValue.Date.ToString("yyyy-MM-dd") + "'";
         }
 
-        string toDateTime_time(DateTime tmpVule, bool p)
+        string toDateTime_time(DateTime dtValue, bool bNull)
         {
 
-            return "'" + tmpVule.Date.ToString("yyyy-MM-dd HH:mm:ss") + ".000'";
+            return "'" + dtValue.Date.ToString("yyyy-MM-dd HH:mm:ss") + ".000'";
         }
-        string toDateTime_time(string tmpVule, bool p)
+        string toDateTime_time(string strValue, bool bNull)
         {
             DateTime tmpValue;
             try
             {
-                tmpValue = Convert.ToDateTime(tmpVule);
+                tmpValue = Convert.ToDateTime(strValue);
             }
             catch (System.Exception ee)
             {
-                if (p)
+                if (bNull)
                 {
                     return "NULL";
                 }
@@ -97,17 +97,17 @@ namespace dbhelp.usertable
             }
             return "'" + tmpValue.Date.ToString("yyyy-MM-dd HH:mm:ss") + ".000'";
         }
-        string toDecimal(string tmpVule, bool p, int jd)
+        string toDecimal(string strValue, bool bNull, int jd)
         {
-            tmpVule = tmpVule.Replace(",", "").Replace("，", "");
+            strValue = strValue.Replace(",", "").Replace("，", "");
             decimal tmpValue;
             try
             {
-                tmpValue = Convert.ToDecimal(tmpVule);
+                tmpValue = Convert.ToDecimal(strValue);
             }
             catch (System.Exception ee)
             {
-                if (p)
+                if (bNull)
                 {
                     return "NULL";
                 }
@@ -208,8 +208,7 @@ namespace dbhelp.usertable
             keyvalue = keyvalue.Substring(1);
             colvalue = colvalue.Substring(1);
             strSql = strSql + keyvalue + ") values(" + colvalue + ") SELECT @@IDENTITY as 'ID'";
-            string ret = help_sql.GetValue(dbname, strSql);
-            return ret;
+            return help_sql.GetValue(dbname, strSql);
         }
 
         public string addRecord_IDENTITY_on(string dbname)
@@ -298,8 +297,7 @@ namespace dbhelp.usertable
             mysql.Add(sql_IDENTITY_ON);
             mysql.Add(strSql);
             mysql.Add(sql_IDENTITY_OFF);
-            string ret = help_sql.ExecSql_Trans_oneSqlRun(dbname, mysql);
-            return ret;
+            return help_sql.ExecSql_Trans_oneSqlRun(dbname, mysql);
         }
         public string updateRecord(string dbname)
         {
