@@ -48,7 +48,6 @@ namespace dbhelp
                 httpRequest.ContentType = "application/x-www-form-urlencoded";
                 httpRequest.UserAgent = "Mozilla / 5.0(Windows NT 6.1; Win64; x64) AppleWebKit / 537.36(KHTML, like Gecko) Chrome / 68.0.3440.75 Safari / 537.36";//谷歌用户代理
                 httpRequest.Headers.Add("Cookie:" + CookiesString);
-                string cookie = httpRequest.Headers.Get("Cookie");
                 //将Cookie容器信息给httpRequest的CookieContainer对象
                 if (CookieContainer != null)
                 {
@@ -182,7 +181,7 @@ namespace dbhelp
         public static string Post(string url, IDictionary<object, object> param, byte[] fileByte)
         {
             string boundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
-            byte[] bylength = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");
+            byte[] boundaryLine = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");
             HttpWebRequest myReq = (HttpWebRequest)WebRequest.Create(url);
             myReq.ContentType = "multipart/form-data; boundary=" + boundary;
             myReq.UserAgent = "RK_C# 1.2";
@@ -205,14 +204,14 @@ namespace dbhelp
             foreach (string key in param.Keys)
             {
                 //头
-                Reqstream.Write(bylength, 0, bylength.Length);
+                Reqstream.Write(boundaryLine, 0, boundaryLine.Length);
                 string formitem = string.Format(strTemplate, key, param[key]);
                 byte[] formitembytes = System.Text.Encoding.UTF8.GetBytes(formitem);
                 Reqstream.Write(formitembytes, 0, formitembytes.Length);
             }
 
             //最后一个
-            Reqstream.Write(bylength, 0, bylength.Length);
+            Reqstream.Write(boundaryLine, 0, boundaryLine.Length);
 
             string header = "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: {2}\r\n\r\n";
             string postHeader = string.Format(header, "image", "i.gif", "image/gif");
@@ -273,7 +272,7 @@ namespace dbhelp
                 using Stream so = new FileStream(savefilename, FileMode.Create);
                 long totalDownloadedByte = 0;
                 byte[] by = new byte[1024];
-                int osize = st.Read(by, 0, (int)by.Length);
+                int osize = st.Read(by, 0, by.Length);
                 while (osize > 0)
                 {
                     totalDownloadedByte = osize + totalDownloadedByte;
@@ -283,9 +282,9 @@ namespace dbhelp
                     {
                         prog.Value = (int)totalDownloadedByte;
                     }
-                    osize = st.Read(by, 0, (int)by.Length);
+                    osize = st.Read(by, 0, by.Length);
 
-                    percent = (float)totalDownloadedByte / (float)totalBytes * 100;
+                    percent = (float)totalDownloadedByte / totalBytes * 100;
                     label_percent.Text = "下载进度: " + percent.ToString() + "%";
                     System.Windows.Forms.Application.DoEvents();
                 }
