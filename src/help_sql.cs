@@ -217,12 +217,12 @@ namespace dbhelp
                 }
                 SqlCommand _DataCommand = new SqlCommand(strSql, sqlConn);
                 SqlDataReader rs = _DataCommand.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
-                string strvalude = "";
+                string strValue = "";
                 if (rs.Read())
                 {
-                    strvalude = rs[0].ToString();
+                    strValue = rs[0].ToString();
                 }
-                return strvalude;                
+                return strValue;                
             }
         }
         /// <summary>
@@ -234,7 +234,7 @@ namespace dbhelp
         public static decimal GetValueDecimal(string dbname, string strSql)
         {
             string str = GetValue(dbname, strSql);
-            return sString.toDecimal((object)str);
+            return sString.toDecimal(str);
         }
 
         /// <summary>
@@ -385,11 +385,7 @@ namespace dbhelp
              string m_server =  xmlTools.getConfigValue("BY_SERVER");
              string m_PWD = DES.DecryptDES(xmlTools.getConfigValue("BY_CODE"));
              string m_user = xmlTools.getConfigValue("BY_UID");
-             string mcon = "";
-
-             mcon = "Provider=SQLOLEDB.1;Password=" + m_PWD + ";Persist Security Info=false;User ID=" + m_user + ";Initial Catalog=" + dbname + ";Data Source=" + m_server + ";";
-
-             return mcon;
+             return "Provider=SQLOLEDB.1;Password=" + m_PWD + ";Persist Security Info=false;User ID=" + m_user + ";Initial Catalog=" + dbname + ";Data Source=" + m_server + ";";
          }
 
         public static string getConString(sql db)
@@ -443,11 +439,7 @@ namespace dbhelp
              {
                  orderType = "asc";
              }
-             string sql;
-
-             sql = "SELECT * FROM (select ROW_NUMBER() Over(order by " + col_order + " " + orderType + ") as rownum, " + cols + " from " + tableName + " where 1=1 " + cWhere + ")  ztable where rownum> " + System.Convert.ToString(PageRows * (Page - 1)) + " and rownum<=" + System.Convert.ToString(PageRows * Page);
-
-             return sql;
+             return "SELECT * FROM (select ROW_NUMBER() Over(order by " + col_order + " " + orderType + ") as rownum, " + cols + " from " + tableName + " where 1=1 " + cWhere + ")  ztable where rownum> " + System.Convert.ToString(PageRows * (Page - 1)) + " and rownum<=" + System.Convert.ToString(PageRows * Page);
          }
 
          /// <summary>
@@ -947,8 +939,7 @@ namespace dbhelp
         {
             try
             {
-                string tmp_p = p.ToString().Replace("'","");
-                return tmp_p;
+                return p.ToString().Replace("'","");
             }
             catch (Exception)
             {
@@ -965,8 +956,7 @@ namespace dbhelp
         {
             try
             {
-                decimal d = Convert.ToDecimal(p.Replace(",",""));
-                return d;
+                return Convert.ToDecimal(p.Replace(",",""));
             }
             catch
             {
@@ -983,8 +973,7 @@ namespace dbhelp
         {
             try
             {
-                int i = Convert.ToInt32(p.Replace(",",""));
-                return i;
+                return Convert.ToInt32(p.Replace(",",""));
             }
             catch
             {
@@ -1001,8 +990,7 @@ namespace dbhelp
         {
             try
             {
-                double i = Convert.ToDouble(p.Replace(",", ""));
-                return i;
+                return Convert.ToDouble(p.Replace(",", ""));
             }
             catch
             {
@@ -1022,7 +1010,7 @@ namespace dbhelp
         /// <returns></returns>
         public static string GetHostName()
         {
-            return System.Net.Dns.GetHostName().ToString();
+            return System.Net.Dns.GetHostName();
         }
 
         /// <summary>
