@@ -80,10 +80,10 @@ namespace dbhelp
                     _myConection.Close();
                 }
                 _myConection.Open();
-                SqlCommand commond = new SqlCommand(strSelect, _myConection);
+                SqlCommand command = new SqlCommand(strSelect, _myConection);
                 // CloseConnection ties the connection to the reader, so the connection stays open
                 // until the caller disposes the reader.
-                objread = commond.ExecuteReader(CommandBehavior.CloseConnection);
+                objread = command.ExecuteReader(CommandBehavior.CloseConnection);
 
             }
 
@@ -174,11 +174,9 @@ namespace dbhelp
         }
         public DataTable GetDataTable(string strSql)
         {
-            DataTable thisrs = new DataTable();
             // Only the first result table is returned, and a statement that returns no result set
             // throws here.
-            thisrs = GetDataSet(strSql).Tables[0];
-            return thisrs;
+            return GetDataSet(strSql).Tables[0];
         }
 
         public string GetValue(string strSql)
@@ -221,7 +219,6 @@ namespace dbhelp
                 {
                     return hostname;
                 }
-                string ipaddress = "";
                 System.Net.IPHostEntry myEntry=System.Net.Dns.GetHostEntry(hostname);
                 for (int i = 0; i < myEntry.AddressList.Length; i++)
                 {
@@ -232,7 +229,7 @@ namespace dbhelp
                         return myEntry.AddressList[i].ToString();
                     }
                 }
-                return ipaddress;
+                return "";
             }
             catch (Exception ex)
             {
@@ -266,17 +263,15 @@ namespace dbhelp
             System.Net.Sockets.Socket clientSock = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
             // The send timeout is in milliseconds, and it does not apply to Connect or Receive.
             clientSock.SendTimeout = 6;
-              string ip = serverIp;
-              string clientString = CMD;
             // Parse runs outside the try, so a malformed address throws to the caller instead of
             // returning an empty string.
-            System.Net.IPAddress ipa = System.Net.IPAddress.Parse(ip);
+            System.Net.IPAddress ipa = System.Net.IPAddress.Parse(serverIp);
             System.Net.IPEndPoint ipe = new System.Net.IPEndPoint(ipa, _Port);
             try
             {
                 clientSock.SendTimeout = 6;
                 clientSock.Connect(ipe);
-                byte[] buff = System.Text.Encoding.UTF8.GetBytes(clientString);
+                byte[] buff = System.Text.Encoding.UTF8.GetBytes(CMD);
                 clientSock.Send(buff);
                 //接收数据
                 string recvstr = recvmsgs(clientSock);
