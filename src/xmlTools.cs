@@ -4,12 +4,12 @@ namespace dbhelp
 {
    public static class xmlTools
     {
-       private static string Read(XmlNodeList xn,string p)
+       private static string Read(XmlNodeList xn,string pname)
        {
            foreach (XmlNode xn1 in xn)
            {
 
-               if (xn1.Name.ToLower() == p.ToLower())
+               if (xn1.Name.ToLower() == pname.ToLower())
                {
                    return xn1.InnerText;
                }
@@ -23,10 +23,10 @@ namespace dbhelp
           
                try
                {
-                   string strFileName = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
+                   string strPath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
                    XmlDocument doc = new XmlDocument();
                    doc.XmlResolver = null;
-                   doc.Load(strFileName + "ver.xml");
+                   doc.Load(strPath + "ver.xml");
                    XmlNode node = doc.SelectSingleNode("evmeto");
                    XmlNodeList xn = node.ChildNodes;
                    return Read(xn,"BY_VER");
@@ -41,10 +41,10 @@ namespace dbhelp
        /// </summary>
        public static string getConfigValue(string pname)
        {
-           string strFileName = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
+           string strPath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
            XmlDocument doc = new XmlDocument();
            doc.XmlResolver = null;
-           doc.Load(strFileName + "config.xml");
+           doc.Load(strPath + "config.xml");
            XmlNode node = doc.SelectSingleNode("evmeto");
            XmlNodeList xn = node.ChildNodes;
            return Read(xn, pname);
@@ -56,14 +56,14 @@ namespace dbhelp
        /// <param name="pvalue">值</param>
        public static void setConfigValue(string pname,string pvalue)
        {
-           string strFileName = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
+           string strPath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
            XmlDocument doc = new XmlDocument();
            doc.XmlResolver = null;
-           doc.Load(strFileName + "config.xml");
+           doc.Load(strPath + "config.xml");
            XmlNode node = doc.SelectSingleNode("evmeto");
            XmlNodeList xn = node.ChildNodes;
             Write(xn, pname,pvalue);
-            doc.Save(strFileName + "config.xml");
+            doc.Save(strPath + "config.xml");
        }
        private static void Write(XmlNodeList xnlist, string pname,string pvalue)
        {
@@ -82,8 +82,7 @@ namespace dbhelp
        /// </summary>
        public static string getStarPath()
        {
-           string strFileName = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
-           return strFileName;
+           return AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
        }
        public static string getClientCode()
        {
