@@ -35,11 +35,11 @@ namespace dbhelp
          get { return acc_id; }
          set { acc_id = value; }
      }
-        private int iger = 0;
+        private int grade = 0;
         public int Grade
      {
-         get { return iger; }
-         set { iger = value; }
+         get { return grade; }
+         set { grade = value; }
      }
         private string depid = "";
         public string DepartmentId
