@@ -45,11 +45,11 @@ namespace dbhelp
             for (int i = 0; i < ctypes.Length; i++)
             {
 
-                if (m_Length == t + sString.toInt(ctypes[i] + ""))
+                if (m_Length == t + sString.toInt(ctypes[i]))
                 {
                     return codeGrade + i;
                 }
-                t += sString.toInt(ctypes[i] + "");
+                t += sString.toInt(ctypes[i]);
             }
             return codeGrade;
         }
@@ -65,7 +65,6 @@ namespace dbhelp
             CTypes = codeType.ToCharArray();
             if (!isRightCode(code, codeType)) return ""; else
             {
-                String subCode = "";
                 int m_Length = 0;
                 int codeGrade = helpClassCode.getClassCodeGrade(code, codeType);
                 for (int i = 0; i < codeGrade - 1; i++)
@@ -73,8 +72,7 @@ namespace dbhelp
                     m_Length += sString.toInt(CTypes[i] + "");
                     if (m_Length + sString.toInt(CTypes[i + 1] + "") == code.Length)
                     {
-                        subCode = code.Substring(0, m_Length);
-                        return subCode;
+                        return code.Substring(0, m_Length);
                     }
                 }
                 return "";
@@ -94,7 +92,6 @@ namespace dbhelp
                 char[] CTypes;
                 CTypes = codeType.ToCharArray();
                 int m_Length = 0;
-                bool pd = false;
                 for (int i = 0; i < CTypes.Length; i++)
                 {
 
@@ -105,7 +102,7 @@ namespace dbhelp
                         return true;
                     }
                 }
-                return pd;
+                return false;
             }
         }
     }
