@@ -24,7 +24,7 @@ namespace dbhelp
                     jsonString.Append("{");
                     for (int j = 0; j < dt.Columns.Count; j++)
                     {
-                        jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + escapeJson(dt.Rows[i][j].ToString()) + "\"");
+                        jsonString.Append("\"" + dt.Columns[j].ColumnName + "\":" + "\"" + escapeJson(dt.Rows[i][j].ToString()) + "\"");
                         if (j < dt.Columns.Count - 1)
                         {
                             jsonString.Append(",");
@@ -56,7 +56,7 @@ namespace dbhelp
                     jsonString.Append("{");
                     for (int j = 0; j < dt.Columns.Count; j++)
                     {
-                        jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + escapeJson(dt.Rows[i][j].ToString()) + "\"");
+                        jsonString.Append("\"" + dt.Columns[j].ColumnName + "\":" + "\"" + escapeJson(dt.Rows[i][j].ToString()) + "\"");
                         if (j < dt.Columns.Count - 1)
                         {
                             jsonString.Append(",");
@@ -91,7 +91,7 @@ namespace dbhelp
                     jsonString.Append("{");
                     for (int j = 0; j < pis.Length; j++)
                     {
-                        jsonString.Append("\"" + pis[j].Name.ToString() + "\":" + "\"" +
+                        jsonString.Append("\"" + pis[j].Name + "\":" + "\"" +
                             escapeJson(Convert.ToString(pis[j].GetValue(IL[i], null))) + "\"");
 
                         if (j < pis.Length - 1)
