@@ -44,7 +44,7 @@ namespace dbhelp
             btnCancel.Name = "btnCancel";
             btnCancel.Text = "取消";
             btnCancel.SetBounds(200, 130, 80, 26);
-            btnCancel.Click += new EventHandler(btnCancel_Click);
+            btnCancel.DialogResult = DialogResult.Cancel;
             this.Controls.Add(btnOK);
             this.Controls.Add(btnCancel);
             this.AcceptButton = btnOK;
@@ -69,12 +69,6 @@ namespace dbhelp
             xmlTools.setConfigValue("BY_UID", txtUid.Text.Trim());
             xmlTools.setConfigValue("BY_CODE", DES.EncryptDES(txtPwd.Text));
             this.DialogResult = DialogResult.OK;
-            this.Close();
-        }
-
-        private void btnCancel_Click(object sender, EventArgs e)
-        {
-            this.DialogResult = DialogResult.Cancel;
             this.Close();
         }
     }
